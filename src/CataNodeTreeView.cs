@@ -32,6 +32,11 @@ namespace MamClient2.CatalogueAuditPart
         private System.Windows.Forms.ToolStripMenuItem renameNodeToolStripMenuItem;
         private System.Windows.Forms.ImageList imageList1;
 
+        public CataNodeTreeView()
+        {
+            InitializeComponent();
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             // Command invokers are attached here rather than in the constructor because the
