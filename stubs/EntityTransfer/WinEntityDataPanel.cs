@@ -104,7 +104,7 @@ namespace Mam.EntityTransfer.Layout.Windows
 			foreach (var f in fields)
 			{
 				var label = new MarkLabel(this, f.Name, layout != null ? layout.GetCaption(f.Name) : f.Name);
-				var box = new TextBox { Dock = DockStyle.Fill, ReadOnly = _readOnly };
+				var box = new TextBox { Name = f.Name, Dock = DockStyle.Fill, ReadOnly = _readOnly };
 				box.TextChanged += (s, e) =>
 				{
 					if (_loading)

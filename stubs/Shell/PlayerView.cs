@@ -13,8 +13,8 @@ namespace MamClient2.PlayerPart
 	{
 		readonly Label _label = new Label { Dock = DockStyle.Top, Height = 20 };
 		readonly TrackBar _bar = new TrackBar { Dock = DockStyle.Top, TickStyle = TickStyle.None };
-		readonly Button _in = new Button { Text = "Mark in", Visible = false };
-		readonly Button _out = new Button { Text = "Mark out", Visible = false, Left = 80 };
+		readonly Button _in = new Button { Name = "buttonMarkIn", Text = "Mark in", Visible = false };
+		readonly Button _out = new Button { Name = "buttonMarkOut", Text = "Mark out", Visible = false, Left = 80 };
 		double _pos, _spanIn, _spanOut, _markIn, _markOut;
 
 		public PlayerView()
@@ -61,15 +61,7 @@ namespace MamClient2.PlayerPart
 		[EventSubscription("PlayerMarkButtonVisibleChanged", ThreadOption.UserInterface)]
 		public void OnPlayerMarkButtonVisibleChanged(object sender, EventArgs e)
 		{
-			_in.Visible = _out.Visible = Equals(FindMode(WorkItem), PlayerPartMode.CatalogAvaiable);
-		}
-
-		static object FindMode(WorkItem w)
-		{
-			object m = w.State["PlayerPartMode"];
-			foreach (WorkItem c in w.WorkItems.List)
-				m = m ?? FindMode(c);
-			return m;
+			_in.Visible = _out.Visible = Equals(WorkItem.State["PlayerPartMode"], PlayerPartMode.CatalogAvaiable);
 		}
 
 		[EventSubscription("QueryCurrentMediaPosition", ThreadOption.UserInterface)]
