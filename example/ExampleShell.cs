@@ -35,7 +35,7 @@ namespace MamClient2.Example
 		[EventPublication("MamStationActived", PublicationScope.Global)]
 		public event EventHandler<EventArgs> MamStationActived;
 
-		public ExampleShell(MemoryServer server, bool enableUpdate, bool enableAudit, IMessageBoxService msgBox = null)
+		public ExampleShell(MemoryServer server, bool enableUpdate, bool enableAudit, IMessageBoxService msgBox = null, IProcessReporterService reporter = null)
 		{
 			Server = server;
 			Text = enableAudit ? "Catalogue audit station" : "Catalogue station";
@@ -56,7 +56,7 @@ namespace MamClient2.Example
 			RootWorkItem.Services.Add<IClientEntrance>(new ClientEntrance(server.Handle));
 			RootWorkItem.Services.Add<IPatternLocator>(new PatternLocator(server));
 			RootWorkItem.Services.Add<IMessageBoxService>(msgBox ?? new MessageBoxService());
-			RootWorkItem.Services.Add<IProcessReporterService>(new ProcessReporterService());
+			RootWorkItem.Services.Add<IProcessReporterService>(reporter ?? new ProcessReporterService());
 			RootWorkItem.Services.Add<IShellUIExtensionService>(new ShellUIExtensionService(menu, toolBar));
 			RootWorkItem.Services.Add<IBatchCatalogImportFileService>(new BatchCatalogImportFileService());
 			RootWorkItem.Services.Add<IBatchCatalogService>(new BatchCatalogService(server.Handle));

@@ -50,9 +50,9 @@ namespace MamClient2.Example
 			Mat(s, p, "Sports", MaterialState.CatalogIng, video);
 			Material weather = Mat(s, p, "Weather", MaterialState.AddPropAuditIng, video);
 			Material docu = Mat(s, p, "Documentary", MaterialState.CatalogIng, video);
-			Mat(s, p, "Broken media", MaterialState.CatalogIng, Path.Combine(Path.GetDirectoryName(video), "missing.mp4"));
+			Material broken = Mat(s, p, "Broken media", MaterialState.CatalogIng, Path.Combine(Path.GetDirectoryName(video), "missing.mp4"));
 
-			foreach (Material m in new[] { news, weather, docu })
+			foreach (Material m in new[] { news, weather, docu, broken })
 			{
 				int top = AddNode(s, m.Id, 0, m.Name, 0, 0, 20);
 				AddNode(s, m.Id, top, "Opening", 1, 0, 8);

@@ -11,6 +11,7 @@ using Mam.Entity;
 using Mam.EntityTransfer.Layout.Windows;
 using MamClient2.CatalogueAuditPart;
 using MamClient2.Example;
+using MamClient2.Infrastructure.Interface;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -26,6 +27,18 @@ namespace MamClient2.Tests
 		public bool AskYesNo(string question, string caption) { return Yes; }
 	}
 
+	/// <summary>A progress reporter whose user presses Cancel at step <see cref="CancelAt"/>.</summary>
+	class Reporter : IProcessReporterService, IProcessReporter
+	{
+		public int CancelAt = int.MaxValue;
+		public readonly List<string> Steps = new List<string>();
+		public bool InProcessing { get; private set; }
+		public bool IsPendingCancel { get { return Steps.Count >= CancelAt; } }
+		public IProcessReporter CreateReporter(string title, int total) { InProcessing = true; return this; }
+		public void Next(string info) { Steps.Add(info); }
+		public void Dispose() { InProcessing = false; }
+	}
+
 	static class Harness
 	{
 		static string _video;
@@ -35,9 +48,9 @@ namespace MamClient2.Tests
 		}
 
 		/// <summary>The example's shell for a station, shown, with its seeded server.</summary>
-		public static ExampleShell Open(bool audit, Answers answers = null)
+		public static ExampleShell Open(bool audit, Answers answers = null, IProcessReporterService reporter = null)
 		{
-			ExampleShell shell = new ExampleShell(Seed.Create(Video), true, audit, answers ?? new Answers());
+			ExampleShell shell = new ExampleShell(Seed.Create(Video), true, audit, answers ?? new Answers(), reporter);
 			shell.Show();
 			Application.DoEvents();
 			return shell;

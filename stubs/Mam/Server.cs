@@ -136,9 +136,7 @@ namespace Mam.Server
 
 		public void Grant(int folderId, UserRights rights)
 		{
-			UserRights r;
-			_rights.TryGetValue(folderId, out r);
-			_rights[folderId] = r | rights;
+			_rights[folderId] = rights;
 		}
 
 		public void SetStreamUrl(int matId, string url)
