@@ -55,7 +55,7 @@ namespace MamClient2.PlayerPart
 			_bar.Minimum = 0;
 			_bar.Maximum = Math.Max((int)(_spanOut * 100), _bar.Minimum);
 			_bar.Minimum = Math.Min((int)(_spanIn * 100), _bar.Maximum);
-			Position = _spanIn;
+			Position = _pos;
 		}
 
 		[EventSubscription("PlayerMarkButtonVisibleChanged", ThreadOption.UserInterface)]
