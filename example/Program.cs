@@ -15,7 +15,7 @@ namespace MamClient2.Example
 			bool audit = args.Length > 0 && args[0] == "audit";
 			string video = Seed.MakeVideo(Path.Combine(Path.GetTempPath(), "mamclient-example"));
 			Application.EnableVisualStyles();
-			Application.Run(new ExampleShell(Seed.Create(video), !audit, audit));
+			Application.Run(new ExampleShell(Seed.Create(video), true, audit));
 		}
 	}
 }

@@ -15,6 +15,7 @@ namespace MamClient2.CatalogueAuditPart
 
 		public BatchCataImportResultForm(List<BatchCataResultRow> rows)
 		{
+			ClientSize = new System.Drawing.Size(504, 297);
 			listResult = new ListView();
 			listResult.Name = "listResult";
 			listResult.View = View.Details;
@@ -42,7 +43,6 @@ namespace MamClient2.CatalogueAuditPart
 
 			Controls.AddRange(new Control[] { listResult, buttonOK });
 			AcceptButton = CancelButton = buttonOK;
-			ClientSize = new System.Drawing.Size(504, 297);
 			ShowIcon = false;
 			StartPosition = FormStartPosition.CenterScreen;
 			Name = "BatchCataImportResultForm";
