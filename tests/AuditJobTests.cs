@@ -14,15 +14,20 @@ namespace MamClient2.Tests
 	/// <summary>J16-J19 and J21: marking, passing and rejecting in the audit station.</summary>
 	public class AuditJobTests
 	{
-		static void Mark(ExampleShell shell, string msg, params string[] fields)
+		static void AnswerMessage(string msg)
 		{
-			foreach (string f in fields)
-				shell.Label(f).PerformClick();
 			Harness.Answer<MessageInputForm>(f =>
 			{
 				Harness.Find<TextEdit>(f, "textBox1").Text = msg;
 				Harness.Find<SimpleButton>(f, "buttonOK").PerformClick();
 			});
+		}
+
+		static void Mark(ExampleShell shell, string msg, params string[] fields)
+		{
+			foreach (string f in fields)
+				shell.Label(f).PerformClick();
+			AnswerMessage(msg);
 			shell.Run("SetCataAuditMarkerMsg");
 		}
 
@@ -55,11 +60,7 @@ namespace MamClient2.Tests
 				Assert.Equal("Too long", shell.Label("Title").Msg);
 
 				shell.Label("Director").PerformClick();
-				Harness.Answer<MessageInputForm>(f =>
-				{
-					Harness.Find<TextEdit>(f, "textBox1").Text = "Vague";
-					Harness.Find<SimpleButton>(f, "buttonOK").PerformClick();
-				});
+				AnswerMessage("Vague");
 				shell.Label("Director").PerformDoubleClick();
 				Assert.Equal("Vague", shell.Label("Director").Msg);
 
