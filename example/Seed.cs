@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Jillzhang.VideoCapture;
 using Mam;
 using Mam.Entity;
 using Mam.Server;
@@ -62,6 +63,11 @@ namespace MamClient2.Example
 			{
 				if (n.Key.ParentId == 0)
 				{
+					s.AddKeyFrame(new MamKeyFrame
+					{
+						MatId = docu.Id, CataNodeId = n.Key.Id, Position = 2, Name = "Test card",
+						Image = FrameGrabber.GetFrameFromVideo(video, 2)
+					});
 					s.AddAuditResult(docu.Id, false, "Title is wrong", new[]
 					{
 						new MamAuditCataMarker { NodeId = n.Key.Id, FieldName = "Title", Msg = "Spelling" }

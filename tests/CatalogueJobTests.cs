@@ -31,16 +31,17 @@ namespace MamClient2.Tests
 		{
 			using (var shell = Harness.Open(false))
 			{
-				shell.Pick("Evening news");
-				int id = shell.MatId("Evening news");
+				shell.Pick("Documentary");
+				int id = shell.MatId("Documentary");
 				Assert.True(shell.Server.IsLocked(id));
-				Assert.Equal(new[] { "Evening news", "Opening", "Main part" }, shell.TreeTexts());
-				Assert.Equal("Evening news title", shell.Editor("Title").Text);
+				Assert.Equal(new[] { "Documentary", "Opening", "Main part" }, shell.TreeTexts());
+				Assert.Equal("Documentary title", shell.Editor("Title").Text);
+				Assert.Equal("Test card 00:00:02:00", Harness.Find<ListView>(shell, "listView1").Items.Cast<ListViewItem>().Single().Text);
 
 				shell.Editor("Title").Text = "Changed";
 				shell.Pick("Sports");
 				Assert.False(shell.Server.IsLocked(id));
-				Assert.Equal("Changed", shell.Data(id, "Evening news").Title());
+				Assert.Equal("Changed", shell.Data(id, "Documentary").Title());
 				Assert.Empty(shell.TreeTexts());
 			}
 		}

@@ -113,7 +113,7 @@ namespace MamClient2.Tests
 		[Fact]
 		public void UpdateRightFollowsStateFolderRightAndAuditorCanUpdate()
 		{
-			var server = Seed.Create("none.mp4");
+			var server = Seed.Create(Harness.Video);
 			var svc = State(server);
 			svc.SetMaterial(server.GetMaterial(Id(server, "Evening news")));
 			Assert.True(svc.CanUpdate);
@@ -136,7 +136,7 @@ namespace MamClient2.Tests
 		[Fact]
 		public void AFailedStartDropsBothRights()
 		{
-			var server = Seed.Create("none.mp4");
+			var server = Seed.Create(Harness.Video);
 			var svc = State(server);
 			int id = Id(server, "Sports");
 			server.StartCatalog(id);
