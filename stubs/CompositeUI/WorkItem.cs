@@ -162,7 +162,7 @@ namespace Microsoft.Practices.CompositeUI
 	public class WorkItemCollection
 	{
 		readonly WorkItem _wi;
-		internal readonly List<WorkItem> List = new List<WorkItem>();
+		readonly List<WorkItem> _list = new List<WorkItem>();
 
 		internal WorkItemCollection(WorkItem wi)
 		{
@@ -172,7 +172,7 @@ namespace Microsoft.Practices.CompositeUI
 		public T AddNew<T>() where T : WorkItem, new()
 		{
 			T w = new T { Parent = _wi };
-			List.Add(w);
+			_list.Add(w);
 			return w;
 		}
 	}
