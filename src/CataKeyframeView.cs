@@ -16,6 +16,11 @@ namespace MamClient2.CatalogueAuditPart
 	{
 		private CataKeyframeViewPresenter _presenter;
 		private bool _readonly = true;
+		/// <summary>
+		/// Cards of every node shown since the material was opened, as the presenter keeps them, so
+		/// edits on a node that was left are saved too. Clear drops them.
+		/// </summary>
+		private readonly HashSet<KeyFrameBindCard> _shownCards = new HashSet<KeyFrameBindCard>();
 		private System.ComponentModel.IContainer components;
 		private ListView listView1;
 		private ImageList imageList1;
@@ -64,11 +69,12 @@ namespace MamClient2.CatalogueAuditPart
 		private void listView1_AfterLabelEdit(object sender, LabelEditEventArgs e)
 		{
 			// The edit box shows the name only; the item goes back to "Name Position" whatever
-			// happens. A null label means the edit was cancelled.
+			// happens. A null label means the edit was cancelled. Mono's edit box hands back the
+			// line break that Enter typed; it is not part of the name.
 			ListViewItem item = listView1.Items[e.Item];
 			KeyFrameBindCard card = (KeyFrameBindCard)item.Tag;
 			if (e.Label != null && !_readonly)
-				card.Name = e.Label;
+				card.Name = e.Label.Replace("\r", "").Replace("\n", "");
 			e.CancelEdit = true;
 			item.Text = Caption(card);
 		}
@@ -79,11 +85,16 @@ namespace MamClient2.CatalogueAuditPart
 		{
 			listView1.Items.Clear();
 			imageList1.Images.Clear();
+			_shownCards.Clear();
 		}
 
+		/// <summary>
+		/// Shows another node's cards; the cards shown before stay in <see cref="_shownCards"/>.
+		/// </summary>
 		public void Display(IEnumerable<KeyFrameBindCard> cardList)
 		{
-			Clear();
+			listView1.Items.Clear();
+			imageList1.Images.Clear();
 			foreach (KeyFrameBindCard card in cardList)
 				Add(card);
 		}
@@ -102,6 +113,7 @@ namespace MamClient2.CatalogueAuditPart
 		{
 			ListViewItem item = new ListViewItem(Caption(card));
 			item.Tag = card;
+			_shownCards.Add(card);
 			if (card.Clip != null)
 			{
 				imageList1.Images.Add(card.Clip);
@@ -128,7 +140,7 @@ namespace MamClient2.CatalogueAuditPart
 		{
 			get
 			{
-				foreach (KeyFrameBindCard card in AllCards)
+				foreach (KeyFrameBindCard card in _shownCards)
 				{
 					if (card.IsModified)
 						return true;
@@ -139,7 +151,7 @@ namespace MamClient2.CatalogueAuditPart
 
 		public bool SaveAllModifiedNodes()
 		{
-			foreach (KeyFrameBindCard card in AllCards)
+			foreach (KeyFrameBindCard card in _shownCards)
 			{
 				if (card.IsModified)
 					_presenter.SaveCard(card);
@@ -176,6 +188,7 @@ namespace MamClient2.CatalogueAuditPart
 			{
 				if (((KeyFrameBindCard)item.Tag).KeyFrame.Id == keyFrameId)
 				{
+					_shownCards.Remove((KeyFrameBindCard)item.Tag);
 					listView1.Items.Remove(item);
 					return;
 				}

@@ -143,23 +143,25 @@ namespace MamClient2.CatalogueAuditPart
         #endregion
         #region Cmds
 
-        private void CaptureInteral(double step)
+        private void CaptureInteral(double step, int amount = int.MaxValue)
         {
-            // Frames are grabbed at InPoint, InPoint+step and so on while below OutPoint. For
-            // example 0 to 100 with step 25 gives 0, 25, 50 and 75.
-            for (double posi = _cataNode.InPoint; posi < _cataNode.OutPoint; posi += step)
+            // Frames are grabbed at InPoint, InPoint+step and so on while below OutPoint, at most
+            // amount of them. For example 0 to 100 with step 25 gives 0, 25, 50 and 75. Each
+            // position is computed from its index, so rounding does not add up over the steps.
+            for (int i = 0; i < amount && _cataNode.InPoint + i * step < _cataNode.OutPoint; i++)
             {
-                this.CaptureClipAt(posi);
+                this.CaptureClipAt(_cataNode.InPoint + i * step);
             }
         }
         private void CaptureAmount(int amount)
         {
             // With InPoint 0, OutPoint 100 and amount 4 the step is 25, giving four frames. A zero
-            // or negative span gives step 0 or less, and then nothing is captured.
+            // or negative span gives step 0 or less, and then nothing is captured. The amount is
+            // passed on too, since amount steps of a rounded step can end just below OutPoint.
             double step = (_cataNode.OutPoint - _cataNode.InPoint) / amount;
             if (step > 0.0)
             {
-                CaptureInteral(step);
+                CaptureInteral(step, amount);
             }
         }
         /// <summary>
@@ -321,7 +323,9 @@ namespace MamClient2.CatalogueAuditPart
             {
                 if (_cataNode == null)
                 {
-                    View.Clear();
+                    // Shows no cards; Clear would also drop the cards of the nodes left, which are
+                    // kept until the material changes and saved with the others.
+                    View.Display(new List<KeyFrameBindCard>());
                 }
                 else
                 {

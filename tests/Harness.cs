@@ -155,14 +155,18 @@ namespace MamClient2.Tests
 			return (string)data.GetType().GetProperty("Title").GetValue(data);
 		}
 
-		/// <summary>Types into a tree's or list's open in-place editor and ends the edit with Enter.</summary>
+		/// <summary>Types into a tree's or list's open in-place editor and ends the edit with Enter
+		/// as Mono hands on a user's key: the Enter character (WM_CHAR) comes before the key-down
+		/// (WM_KEYDOWN) that ends the edit.</summary>
 		public static void Type(Control owner, string text)
 		{
 			const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
 			object holder = owner.GetType().GetField("item_control", flags)?.GetValue(owner) ?? owner;
 			TextBox box = (TextBox)holder.GetType().GetField("edit_text_box", flags).GetValue(holder);
 			box.Text = text;
-			typeof(Control).GetMethod("OnKeyDown", flags).Invoke(box, new object[] { new KeyEventArgs(Keys.Enter) });
+			box.SelectionStart = text.Length;
+			foreach (int msg in new[] { 0x102, 0x100 })
+				typeof(TextBox).GetMethod("WndProc", flags).Invoke(box, new object[] { Message.Create(box.Handle, msg, (IntPtr)Keys.Enter, IntPtr.Zero) });
 			Application.DoEvents();
 		}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -57,14 +58,21 @@ namespace MamClient2.Tests
 			}
 		}
 
+		/// <summary>In and out points from the player; steps that do not add up exactly give no
+		/// frame at the out point.</summary>
 		[Theory]
-		[InlineData("checkAmount", 4, new double[] { 0, 5, 10, 15 })]
-		[InlineData("checkInterval", 8, new double[] { 0, 8, 16 })]
-		public void J12_AutoCaptureByAmountAndByInterval(string option, int value, double[] expected)
+		[InlineData("checkAmount", 3, 0, 0.84, new double[] { 0, 0.28, 0.56 })]
+		[InlineData("checkInterval", 8, 0.12, 16.12, new double[] { 0.12, 8.12 })]
+		public void J12_AutoCaptureByAmountAndByInterval(string option, int value, double inPoint, double outPoint, double[] expected)
 		{
-			using (var shell = Harness.Open(false))
+			var answers = new Answers();
+			using (var shell = Harness.Open(false, answers))
 			{
 				shell.Pick("Evening news");
+				shell.Player.Position = inPoint;
+				shell.Player.MarkIn();
+				shell.Player.Position = outPoint;
+				shell.Player.MarkOut();
 				Harness.Answer<CaptureOptionForm>(f =>
 				{
 					Harness.Find<CheckEdit>(f, option).Checked = true;
@@ -72,23 +80,56 @@ namespace MamClient2.Tests
 					Harness.Find<SimpleButton>(f, "buttonOK").PerformClick();
 				});
 				shell.Run("AutoCaptureKeyFrame");
-				Assert.Equal(expected, Positions(shell, "Evening news"));
+				Assert.Equal(expected, Positions(shell, "Evening news").Select(p => Math.Round(p, 2)));
 				Assert.Equal(expected.Length, Cards(shell).Items.Count);
+				Assert.Empty(answers.Errors);
 			}
 		}
 
+		static void Rename(ExampleShell shell, string name)
+		{
+			Select(Cards(shell), 0);
+			shell.Run("RenameKeyFrame");
+			Harness.Type(Cards(shell), name);
+		}
+
+		/// <summary>A rename is saved from the node that was left too, by SaveCatalogue and by a
+		/// material change.</summary>
 		[Fact]
 		public void J13_RenameKeyFrameIsSaved()
 		{
 			using (var shell = Harness.Open(false))
 			{
 				shell.Pick("Evening news");
+				int top = shell.Node("Evening news").Id;
 				CaptureAt(shell, 1);
-				Select(Cards(shell), 0);
-				shell.Run("RenameKeyFrame");
-				Harness.Type(Cards(shell), "Logo");
+				Rename(shell, "Logo");
+				shell.Focus("Opening");
 				shell.Run("SaveCatalogue");
-				Assert.Equal("Logo", shell.Server.GetNodeKeyFrames(shell.Node("Evening news").Id).Single().Name);
+				Assert.Equal("Logo", shell.Server.GetNodeKeyFrames(top).Single().Name);
+
+				shell.Focus("Evening news");
+				Rename(shell, "Ten");
+				shell.Focus("Opening");
+				shell.Pick("Sports");
+				Assert.Equal("Ten", shell.Server.GetNodeKeyFrames(top).Single().Name);
+			}
+		}
+
+		[Fact]
+		public void RenameOnANodeLeftIsSavedWhenNoNodeIsFocused()
+		{
+			using (var shell = Harness.Open(false))
+			{
+				shell.Pick("Evening news");
+				int top = shell.Node("Evening news").Id;
+				CaptureAt(shell, 1);
+				Rename(shell, "Logo");
+				shell.Focus("Main part");
+				shell.Run("DeleteCatalogueNode");
+				Assert.Null(shell.Tree().FocusedNode);
+				shell.Run("SaveCatalogue");
+				Assert.Equal("Logo", shell.Server.GetNodeKeyFrames(top).Single().Name);
 			}
 		}
 
