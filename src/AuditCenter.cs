@@ -51,11 +51,16 @@ namespace MamClient2.CatalogueAuditPart
             _stateListener = listener;
         }
         /// <summary>
-        /// Forgets the attached container without clearing or unhooking it, so any labels it still
-        /// shows stay on screen.
+        /// Forgets the attached container without clearing it, so any labels it still shows stay
+        /// on screen; it is unhooked so its clicks no longer reach here.
         /// </summary>
         public void Reset()
         {
+            if (_labelContainer != null)
+            {
+                _labelContainer.MarkLabelClick -= _labelContainer_MarkLabelClick;
+                _labelContainer.MarkLabelDblClick -= _labelContainer_MarkLabelDblClick;
+            }
             _nodeId = 0;
             _labelContainer = null;
             _historyPack.Markers = new List<MamAuditCataMarker>();

@@ -52,9 +52,14 @@ namespace MamClient2.CatalogueAuditPart {
         #region ICataDataView 成员
         //清除所有数据节点Panel,常用于刷新树之后
         public void Clear() {
-            // Dropping the active reference keeps it from pointing at a removed panel.
+            // Dropping the active reference keeps it from pointing at a removed panel; the removed
+            // panels are disposed.
             HideActiveControl();
+            Control[] panels = new Control[this.Controls.Count];
+            this.Controls.CopyTo(panels, 0);
             this.Controls.Clear();
+            foreach (Control c in panels)
+                c.Dispose();
         }
 
         public IMarkLabelContainer Display(CataTreeNode node) {
@@ -155,9 +160,12 @@ namespace MamClient2.CatalogueAuditPart {
                 EntityPanelWrapper panel_wrapper = c.Tag as EntityPanelWrapper;
                 if (panel_wrapper.NodeId == nodeId) {
                     c.Visible = false;
+                    if (c == _activeCtrl)
+                        _activeCtrl = null;
                     // Returning right after Remove keeps the loop from going on over a changed
-                    // collection; only the first matching panel is removed.
+                    // collection; only the first matching panel is removed, and it is disposed.
                     this.Controls.Remove(c);
+                    c.Dispose();
                     return;
                 }
             }

@@ -186,8 +186,8 @@ namespace MamClient2.CatalogueAuditPart
 			}
 
 			// In these two audit states the folder Update right is not consulted. Editing is
-			// allowed when any workflow node waiting in the current state lets the auditor update.
-			// A missing pattern gives false.
+			// allowed when any workflow node waiting in the current state lets the auditor update
+			// and the user holds the folder Audit right. A missing pattern gives false.
 			if (mat.State == MaterialState.AddPropAuditIng
 				||
 				mat.State == MaterialState.EditPropAuditIng)
@@ -204,7 +204,7 @@ namespace MamClient2.CatalogueAuditPart
 							&&
 							node.AuditExt.AuditorCanUpdate)
 						{
-							return true;
+							return _userMgr.Has(mat.FolderId, UserRights.Audit);
 						}
 					}
 				}

@@ -63,13 +63,25 @@ namespace MamClient2.CatalogueAuditPart
 
 		public void SaveToServer(ICatalogStateService cataSvc)
 		{
-			// The node is updated before UpdateNode runs. If that call throws, the node keeps the
-			// new values and IsModified reads false.
+			// The node is updated before UpdateNode runs. If that call throws, the node gets its
+			// old values back, so IsModified still reads true and a later save sends the edit.
+			string name = _cataNode.Name;
+			double inPoint = _cataNode.InPoint, outPoint = _cataNode.OutPoint;
 			_cataNode.Name = _name;
 			_cataNode.InPoint = _inPoint;
 			_cataNode.OutPoint = _outPoint;
 
-			cataSvc.UpdateNode(_cataNode);
+			try
+			{
+				cataSvc.UpdateNode(_cataNode);
+			}
+			catch
+			{
+				_cataNode.Name = name;
+				_cataNode.InPoint = inPoint;
+				_cataNode.OutPoint = outPoint;
+				throw;
+			}
 		}
 	}
 }

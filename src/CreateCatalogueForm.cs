@@ -158,6 +158,10 @@ namespace MamClient2.CatalogueAuditPart
 			}
 			else
 			{
+				// A level checked at the top level may not be offered under the parent, so the
+				// level is picked again below; with none offered, none stays checked.
+				_radioButtonProgramLevel.Checked = _radioButtonSequenceLevel.Checked =
+					_radioButtonSceneLevel.Checked = _radioButtonShotLevel.Checked = false;
 				_radioButtonProgramLevel.Enabled = false;
 				// Under a parent, only levels deeper than the parent's are offered, and never
 				// program level. For example, a parent at level 1 offers scene (2) and shot (3).

@@ -59,10 +59,19 @@ namespace MamClient2.CatalogueAuditPart
 		public void Save(ICatalogStateService svc)
 		{
 			// The name is written into the key frame before the update call. If that call throws,
-			// IsModified already reads false.
+			// the old name is put back, so IsModified still reads true.
+			string name = _keyFrame.Name;
 			_keyFrame.Name = _name;
 
-			svc.UpdateKeyFrame(_keyFrame);
+			try
+			{
+				svc.UpdateKeyFrame(_keyFrame);
+			}
+			catch
+			{
+				_keyFrame.Name = name;
+				throw;
+			}
 		}
 	}
 }

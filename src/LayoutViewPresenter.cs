@@ -163,27 +163,28 @@ namespace MamClient2.CatalogueAuditPart
 
         void DoMediaAudit(string title, string info, string msg, bool pass)
         {
-            AuditMessageForm f = new AuditMessageForm(title, info, msg, pass);
-
-            if (!pass)
+            using (AuditMessageForm f = new AuditMessageForm(title, info, msg, pass))
             {
-                List<ActionNodeType> types = AuditUnPassHadleNode();
-                f.DisplayHandleNode(types);
-            }
+                if (!pass)
+                {
+                    List<ActionNodeType> types = AuditUnPassHadleNode();
+                    f.DisplayHandleNode(types);
+                }
 
-            if (f.ShowDialog() != DialogResult.OK)
-                return;
+                if (f.ShowDialog() != DialogResult.OK)
+                    return;
 
-            // 审核完成后清除标记中的未保存媒体项
-            _unsavedAuditMarkers.Remove(_cataStateSvc.Mat.Id);
+                // 审核完成后清除标记中的未保存媒体项
+                _unsavedAuditMarkers.Remove(_cataStateSvc.Mat.Id);
 
-            if (pass)
-            {
-                _cataStateSvc.Pass(f.Msg);
-            }
-            else
-            {
-                _cataStateSvc.Unpass(f.Msg, f.NodeType);
+                if (pass)
+                {
+                    _cataStateSvc.Pass(f.Msg);
+                }
+                else
+                {
+                    _cataStateSvc.Unpass(f.Msg, f.NodeType);
+                }
             }
 
             _auditModified = false;
@@ -303,11 +304,13 @@ namespace MamClient2.CatalogueAuditPart
         [CommandHandler("SetCataAuditMarkerMsg")]
         public void SetCataAuditMarkerMsgCmd(object sender, EventArgs args)
         {
-            MessageInputForm f = new MessageInputForm(Resources.InputMarkMessage);
-            if (f.ShowDialog() != DialogResult.OK)
-                return;
+            using (MessageInputForm f = new MessageInputForm(Resources.InputMarkMessage))
+            {
+                if (f.ShowDialog() != DialogResult.OK)
+                    return;
 
-            _cataStateSvc.AuditCenter.SetMessageToSelectedMarkers(f.Msg);
+                _cataStateSvc.AuditCenter.SetMessageToSelectedMarkers(f.Msg);
+            }
             // Only entering a marker message marks the audit as modified; pass or reject clears
             // the flag after the result is sent.
             _auditModified = true;

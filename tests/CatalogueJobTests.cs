@@ -39,7 +39,9 @@ namespace MamClient2.Tests
 				Assert.Equal("Test card 00:00:02:00", Harness.Find<ListView>(shell, "listView1").Items.Cast<ListViewItem>().Single().Text);
 
 				shell.Editor("Title").Text = "Changed";
+				var panels = Harness.All<CataDataView>(shell).Single().Controls.Cast<Control>().ToList();
 				shell.Pick("Sports");
+				Assert.All(panels, p => Assert.True(p.IsDisposed));
 				Assert.False(shell.Server.IsLocked(id));
 				Assert.Equal("Changed", shell.Data(id, "Documentary").Title());
 				Assert.Empty(shell.TreeTexts());

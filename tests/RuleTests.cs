@@ -80,6 +80,10 @@ namespace MamClient2.Tests
 			center.Attach(1, first);
 			Assert.True(Label(first, "Year").Marked);
 			Assert.Equal(new[] { "1 Year late" }, center.AuditPackMarkers.Select(m => m.NodeId + " " + m.FieldName + " " + m.Msg));
+
+			center.Reset();
+			Label(first, "Title").PerformClick();
+			Assert.False(center.UserCanSetMassage);
 		}
 
 		[Fact]
@@ -146,8 +150,9 @@ namespace MamClient2.Tests
 			Assert.Equal(id, svc.Mat.Id);
 		}
 
-		/// <summary>Opens the node form under a parent of that level (none for -1) and reads its level radios.</summary>
-		static string Levels(int parentLevel, string missingEntity = null)
+		/// <summary>Opens the node form under a parent of that level (none for -1), checks and unchecks
+		/// the top-level box if asked, and reads its level radios.</summary>
+		static string Levels(int parentLevel, string missingEntity = null, bool toggleTop = false)
 		{
 			var pattern = new MamPattern
 			{
@@ -158,6 +163,11 @@ namespace MamClient2.Tests
 			using (var form = new CreateCatalogueForm(new Material { Id = 1, Name = "M" }, pattern, parent, 0, 10))
 			{
 				form.Show();
+				if (toggleTop)
+				{
+					Harness.Find<CheckEdit>(form, "_checkBoxTopNode").Checked = true;
+					Harness.Find<CheckEdit>(form, "_checkBoxTopNode").Checked = false;
+				}
 				string Radio(string name)
 				{
 					var r = Harness.Find<CheckEdit>(form, name);
@@ -175,6 +185,7 @@ namespace MamClient2.Tests
 			Assert.Equal("child - - +* +", Levels(1));
 			Assert.Equal("top +* + + +", Levels(3));
 			Assert.Equal("child - - +* -", Levels(1, "Shot"));
+			Assert.Equal("child - - - -", Levels(2, "Shot", true));
 		}
 
 		[Fact]
