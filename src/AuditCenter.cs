@@ -135,7 +135,7 @@ namespace MamClient2.CatalogueAuditPart
         /// True only in Audit mode with at least one selected label; the loop just tests whether
         /// the selection is empty.
         /// </summary>
-        public bool UserCanSetMassage
+        public bool UserCanSetMessage
         {
             get
             {

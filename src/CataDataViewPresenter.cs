@@ -193,10 +193,10 @@ namespace MamClient2.CatalogueAuditPart
 				mat.State == MaterialState.EditPropAuditIng)
 			{
 				// 检查协作编目权限
-				MamPattern wf = _patternLocator.GetPattern(mat.PatternId);
-				if (null != wf)
+				MamPattern pattern = _patternLocator.GetPattern(mat.PatternId);
+				if (null != pattern)
 				{
-					foreach (IActionNode node in wf.Workflow.Nodes)
+					foreach (IActionNode node in pattern.Workflow.Nodes)
 					{
 						if (node.WaitState == mat.State
 							&&
@@ -235,7 +235,7 @@ namespace MamClient2.CatalogueAuditPart
 			return false;
 		}
 
-		private void FinsihOperation()
+		private void FinishOperation()
 		{
 			// Audit takes precedence, as in StartOperation, so the operation ended is the one that
 			// was started. Unfinished cataloguing is closed as Failed.
@@ -278,7 +278,7 @@ namespace MamClient2.CatalogueAuditPart
 			// This must run before _mat and the rights are replaced, because it uses the previous
 			// material's id and rights. On the first call both rights are false, so nothing is
 			// ended.
-			FinsihOperation();
+			FinishOperation();
 
 			if (null != mat)
 			{

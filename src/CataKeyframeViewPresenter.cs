@@ -143,7 +143,7 @@ namespace MamClient2.CatalogueAuditPart
         #endregion
         #region Cmds
 
-        private void CaptureInteral(double step, int amount = int.MaxValue)
+        private void CaptureInterval(double step, int amount = int.MaxValue)
         {
             // Frames are grabbed at InPoint, InPoint+step and so on while below OutPoint, at most
             // amount of them. For example 0 to 100 with step 25 gives 0, 25, 50 and 75. Each
@@ -161,7 +161,7 @@ namespace MamClient2.CatalogueAuditPart
             double step = (_cataNode.OutPoint - _cataNode.InPoint) / amount;
             if (step > 0.0)
             {
-                CaptureInteral(step, amount);
+                CaptureInterval(step, amount);
             }
         }
         /// <summary>
@@ -235,7 +235,7 @@ namespace MamClient2.CatalogueAuditPart
                     case CaptureOption.Interval:
                         // The interval value is used directly as the step; a value of 0 or less
                         // would loop without end.
-                        CaptureInteral(dlg.OptionValue);
+                        CaptureInterval(dlg.OptionValue);
                         break;
                     default:
                         return;

@@ -171,8 +171,8 @@ namespace MamClient2.CatalogueAuditPart
                 0, _cataStateSvc.Mat.MediaLen);
             if (form.ShowDialog() != DialogResult.OK)
                 return;
-            var cnt = _cataStateSvc.AddNode(form.TheNode);
-            View.Add(new CataTreeNode(cnt.Key, cnt.Value));
+            var nodeInfo = _cataStateSvc.AddNode(form.TheNode);
+            View.Add(new CataTreeNode(nodeInfo.Key, nodeInfo.Value));
         }
 
         [CommandHandler("DeleteCatalogueNode")]

@@ -110,7 +110,7 @@ namespace MamClient2.CatalogueAuditPart
 
 			RestrictFromPattern();
 
-			PickFirstAvaliableLevel();
+			PickFirstAvailableLevel();
 
 			_textBoxName.Focus();
 		}
@@ -173,7 +173,7 @@ namespace MamClient2.CatalogueAuditPart
 				_node.ParentId = _parent.Id;
 			}
 
-			PickFirstAvaliableLevel();
+			PickFirstAvailableLevel();
 		}
 
 		private bool CanUseLevel(int lv)
@@ -188,7 +188,7 @@ namespace MamClient2.CatalogueAuditPart
 		/// <summary>
 		/// Checks the shallowest enabled level. If none is enabled, nothing new is checked here.
 		/// </summary>
-		private void PickFirstAvaliableLevel()
+		private void PickFirstAvailableLevel()
 		{
 			if (_radioButtonProgramLevel.Enabled)
 			{

@@ -144,7 +144,7 @@ namespace MamClient2.CatalogueAuditPart
         /// returns the steps a rejection may go back to; the first matching node in Nodes order
         /// wins.
         /// </summary>
-        List<ActionNodeType> AuditUnPassHadleNode()
+        List<ActionNodeType> AuditUnPassHandleNode()
         {
             MamPattern pttn = _patternLocator.GetPattern(_cataStateSvc.Mat.PatternId);
             foreach (IActionNode node in pttn.Workflow.Nodes)
@@ -167,7 +167,7 @@ namespace MamClient2.CatalogueAuditPart
             {
                 if (!pass)
                 {
-                    List<ActionNodeType> types = AuditUnPassHadleNode();
+                    List<ActionNodeType> types = AuditUnPassHandleNode();
                     f.DisplayHandleNode(types);
                 }
 
@@ -255,7 +255,7 @@ namespace MamClient2.CatalogueAuditPart
             WorkItem.Commands["FinishCatalogue"].Status = !_cataStateSvc.CanAudit && _cataStateSvc.CanUpdate ? CommandStatus.Enabled : CommandStatus.Disabled;
 
             // 审核服务提供的命令状态
-            WorkItem.Commands["SetCataAuditMarkerMsg"].Status = _cataStateSvc.CanAudit && _cataStateSvc.AuditCenter.UserCanSetMassage ? CommandStatus.Enabled : CommandStatus.Disabled;
+            WorkItem.Commands["SetCataAuditMarkerMsg"].Status = _cataStateSvc.CanAudit && _cataStateSvc.AuditCenter.UserCanSetMessage ? CommandStatus.Enabled : CommandStatus.Disabled;
             WorkItem.Commands["CataAuditPass"].Status = _cataStateSvc.CanAudit && _cataStateSvc.AuditCenter.AuditMode == CataAuditMode.Audit ? CommandStatus.Enabled : CommandStatus.Disabled;
             // Reject always takes the same enabled state as pass, since both need audit rights and
             // Audit mode.

@@ -60,17 +60,17 @@ namespace MamClient2.Tests
 			center.AuditMode = CataAuditMode.Audit;
 			var first = Panel();
 			center.Attach(1, first);
-			Assert.False(center.UserCanSetMassage);
+			Assert.False(center.UserCanSetMessage);
 			Label(first, "Title").PerformClick();
 			Label(first, "Year").PerformClick();
 			Assert.Equal(new[] { "Year" }, first.SelectedMarkLabels.Select(l => l.FieldName));
-			Assert.True(center.UserCanSetMassage);
+			Assert.True(center.UserCanSetMessage);
 			center.SetMessageToSelectedMarkers("late");
 
 			center.AuditMode = CataAuditMode.History;
 			Assert.False(Label(first, "Year").Marked);
 			Label(first, "Title").Selected = true;
-			Assert.False(center.UserCanSetMassage);
+			Assert.False(center.UserCanSetMessage);
 			center.AuditMode = CataAuditMode.Audit;
 			Assert.Equal("late", Label(first, "Year").Msg);
 
@@ -83,7 +83,7 @@ namespace MamClient2.Tests
 
 			center.Reset();
 			Label(first, "Title").PerformClick();
-			Assert.False(center.UserCanSetMassage);
+			Assert.False(center.UserCanSetMessage);
 		}
 
 		[Fact]
