@@ -376,8 +376,7 @@ namespace MamClient2.CatalogueAuditPart
 
 		public KeyValuePair < MamCatalogNode, object > AddNode ( MamCatalogNode node )
 		{
-			KeyValuePair<MamCatalogNode, object> nodeInfo =  _cataMgr.AddNode(node);
-			return nodeInfo;
+			return _cataMgr.AddNode(node);
 		}
 		/// <summary>
 		/// 根据nodeid删除摸一节点
@@ -385,22 +384,20 @@ namespace MamClient2.CatalogueAuditPart
 		/// <returns>返回所删除的结点的父节点的ID</returns>
 		public int DelNode ( int nodeId )
 		{
-			int parentId =  _cataMgr.DelNode ( nodeId );
-			return parentId;
+			return _cataMgr.DelNode ( nodeId );
 		}
 		/// <summary>
         /// 添加一个关键帧
         /// </summary>
         public MamKeyFrame AddKeyFrame(int matId,int nodeId,double posi,String name,System.Drawing.Image img)
 		{
-			MamKeyFrame tmpKeyFrame = new MamKeyFrame();
-			tmpKeyFrame.MatId = matId;
-			tmpKeyFrame.CataNodeId = nodeId;
-			tmpKeyFrame.Position = posi;
-			tmpKeyFrame.Name = name;
-			tmpKeyFrame.Image = img;
-			tmpKeyFrame  = _cataMgr.AddKeyFrame(tmpKeyFrame);
-			return tmpKeyFrame;
+			MamKeyFrame keyFrame = new MamKeyFrame();
+			keyFrame.MatId = matId;
+			keyFrame.CataNodeId = nodeId;
+			keyFrame.Position = posi;
+			keyFrame.Name = name;
+			keyFrame.Image = img;
+			return _cataMgr.AddKeyFrame(keyFrame);
 		}
 		/// <summary>
         /// 得到结点的所有关键帧
@@ -412,8 +409,7 @@ namespace MamClient2.CatalogueAuditPart
 
 		public bool DelKeyFrame(int keyFrameId)
 		{
-			bool result =  _cataMgr.DelKeyFrame(keyFrameId);
-			return result;
+			return _cataMgr.DelKeyFrame(keyFrameId);
 		}
 
 		public void UpdateKeyFrame(MamKeyFrame keyFrame)

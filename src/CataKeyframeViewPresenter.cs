@@ -188,8 +188,7 @@ namespace MamClient2.CatalogueAuditPart
 
             // The new keyframe is given an empty name; the user can rename it afterwards.
             MamKeyFrame frame = this._cataStateSvc.AddKeyFrame(this._cataNode.CataNode.MatId, this._cataNode.Id, posi, "", map);
-            KeyFrameBindCard card = new KeyFrameBindCard(frame);
-            View.Add(card);
+            View.Add(new KeyFrameBindCard(frame));
         }
         /// <summary>
         /// 截取播放器当前位置的关键帧
@@ -334,11 +333,9 @@ namespace MamClient2.CatalogueAuditPart
                     if (!_nodeCards.TryGetValue(_cataNode.Id, out newKeyFrameCards))
                     {
                         newKeyFrameCards = new List<KeyFrameBindCard>();
-                        KeyFrameBindCard card;
                         foreach (MamKeyFrame frame in _cataStateSvc.GetNodeKeyFrames(this._cataNode.Id))
                         {
-                            card = new KeyFrameBindCard(frame);
-                            ((IList<KeyFrameBindCard>)newKeyFrameCards).Add(card);
+                            ((IList<KeyFrameBindCard>)newKeyFrameCards).Add(new KeyFrameBindCard(frame));
                         }
                     }
                     View.Display(newKeyFrameCards);

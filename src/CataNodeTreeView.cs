@@ -121,8 +121,7 @@ namespace MamClient2.CatalogueAuditPart
             // depends on that.
             int insertPos = this.cataTreeNodeBindingSource.Add(node);
 
-            DevExpress.XtraTreeList.Nodes.TreeListNode newNode = treeList1.FindNodeByID(insertPos);
-            treeList1.FocusedNode = newNode;
+            treeList1.FocusedNode = treeList1.FindNodeByID(insertPos);
         }
 
         /// <summary>

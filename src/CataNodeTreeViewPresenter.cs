@@ -199,8 +199,7 @@ namespace MamClient2.CatalogueAuditPart
             List<CataTreeNode> cataTreeNodes = new List<CataTreeNode>();
             if (_cataStateSvc.Mat != null)
             {
-                var nodes = _cataStateSvc.GetAllNodes(_cataStateSvc.Mat.Id);
-                foreach (var nodecouple in nodes)
+                foreach (var nodecouple in _cataStateSvc.GetAllNodes(_cataStateSvc.Mat.Id))
                 {
                     cataTreeNodes.Add(new CataTreeNode(nodecouple.Key, nodecouple.Value));
                 }

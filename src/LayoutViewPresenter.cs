@@ -167,8 +167,7 @@ namespace MamClient2.CatalogueAuditPart
             {
                 if (!pass)
                 {
-                    List<ActionNodeType> types = AuditUnPassHandleNode();
-                    f.DisplayHandleNode(types);
+                    f.DisplayHandleNode(AuditUnPassHandleNode());
                 }
 
                 if (f.ShowDialog() != DialogResult.OK)
