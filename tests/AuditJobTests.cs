@@ -11,7 +11,7 @@ using Xunit;
 
 namespace MamClient2.Tests
 {
-	/// <summary>J16-J19 and J21: marking, passing and rejecting in the audit station.</summary>
+	/// <summary>Marking, passing and rejecting in the audit station.</summary>
 	public class AuditJobTests
 	{
 		static void AnswerMessage(string msg)
@@ -48,7 +48,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J16_MarkFieldsShowsMessageAndFlag()
+		public void MarkFieldsShowsMessageAndFlag()
 		{
 			using (var shell = Harness.Open(true))
 			{
@@ -73,7 +73,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J17_PassRecordsTheMarkersAndMovesTheMaterialOn()
+		public void PassRecordsTheMarkersAndMovesTheMaterialOn()
 		{
 			using (var shell = Harness.Open(true))
 			{
@@ -93,7 +93,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J18_RejectReturnsTheMaterialToTheChosenStep()
+		public void RejectReturnsTheMaterialToTheChosenStep()
 		{
 			using (var shell = Harness.Open(true))
 			{
@@ -124,7 +124,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J19_EarlierAuditMarksShowInTheCatalogueStation()
+		public void EarlierAuditMarksShowInTheCatalogueStation()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -139,7 +139,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J21_UnsavedMarksComeBackWithTheMaterial()
+		public void UnsavedMarksComeBackWithTheMaterial()
 		{
 			using (var shell = Harness.Open(true))
 			{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MamClient2.Tests
 {
-	/// <summary>J10 batch import from an .xls file and J20 station menus.</summary>
+	/// <summary>Batch import from an .xls file and the station menus.</summary>
 	public class BatchAndMenuJobTests
 	{
 		static string[][] Import(ExampleShell shell)
@@ -31,7 +31,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J10_BatchImportTriesEveryRowAndListsTheResults()
+		public void BatchImportTriesEveryRowAndListsTheResults()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -62,7 +62,7 @@ namespace MamClient2.Tests
 		[Theory]
 		[InlineData(false)]
 		[InlineData(true)]
-		public void J20_StationMenusAndCommandStates(bool audit)
+		public void StationMenusAndCommandStates(bool audit)
 		{
 			using (var shell = Harness.Open(audit))
 			{

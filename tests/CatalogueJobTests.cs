@@ -8,13 +8,13 @@ using Xunit;
 
 namespace MamClient2.Tests
 {
-	/// <summary>J1-J9: the start and the catalogue jobs, through the example's shell.</summary>
+	/// <summary>The start and the catalogue jobs, through the example's shell.</summary>
 	public class CatalogueJobTests
 	{
 		[Theory]
 		[InlineData(false)]
 		[InlineData(true)]
-		public void J1_StartShowsTheLayoutWithItsPanes(bool audit)
+		public void StartShowsTheLayoutWithItsPanes(bool audit)
 		{
 			using (var shell = Harness.Open(audit))
 			{
@@ -27,7 +27,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J2_OpenMaterialShowsTreeDataAndSavesThePreviousEdits()
+		public void OpenMaterialShowsTreeDataAndSavesThePreviousEdits()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -49,7 +49,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J3_SelectNodeShowsItsDataAndMovesThePlayer()
+		public void SelectNodeShowsItsDataAndMovesThePlayer()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -62,7 +62,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J4_CreateNodeRefusesAnEmptyNameThenAddsIt()
+		public void CreateNodeRefusesAnEmptyNameThenAddsIt()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -84,7 +84,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J5_DeleteNodeTakesItsChildren()
+		public void DeleteNodeTakesItsChildren()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -97,7 +97,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J6_RenameNodeIsSaved()
+		public void RenameNodeIsSaved()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -111,7 +111,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J7_EditDataAndSaveRefusesABadValue()
+		public void EditDataAndSaveRefusesABadValue()
 		{
 			var answers = new Answers();
 			using (var shell = Harness.Open(false, answers))
@@ -132,7 +132,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J8_InAndOutPointsFromThePlayerAreSaved()
+		public void InAndOutPointsFromThePlayerAreSaved()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -150,7 +150,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J9_FinishCatalogueSubmitsTheMaterial()
+		public void FinishCatalogueSubmitsTheMaterial()
 		{
 			using (var shell = Harness.Open(false))
 			{

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MamClient2.Tests
 {
-	/// <summary>J11-J15: keyframes grabbed from the example's video through ffmpeg.</summary>
+	/// <summary>Keyframes grabbed from the example's video through ffmpeg.</summary>
 	public class KeyframeJobTests
 	{
 		static ListView Cards(ExampleShell shell)
@@ -39,7 +39,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J11_CaptureKeyFrameAtThePlayerPosition()
+		public void CaptureKeyFrameAtThePlayerPosition()
 		{
 			var answers = new Answers();
 			using (var shell = Harness.Open(false, answers))
@@ -63,7 +63,7 @@ namespace MamClient2.Tests
 		[Theory]
 		[InlineData("checkAmount", 3, 0, 0.84, new double[] { 0, 0.28, 0.56 })]
 		[InlineData("checkInterval", 8, 0.12, 16.12, new double[] { 0.12, 8.12 })]
-		public void J12_AutoCaptureByAmountAndByInterval(string option, int value, double inPoint, double outPoint, double[] expected)
+		public void AutoCaptureByAmountAndByInterval(string option, int value, double inPoint, double outPoint, double[] expected)
 		{
 			var answers = new Answers();
 			using (var shell = Harness.Open(false, answers))
@@ -96,7 +96,7 @@ namespace MamClient2.Tests
 		/// <summary>A rename is saved from the node that was left too, by SaveCatalogue and by a
 		/// material change.</summary>
 		[Fact]
-		public void J13_RenameKeyFrameIsSaved()
+		public void RenameKeyFrameIsSaved()
 		{
 			using (var shell = Harness.Open(false))
 			{
@@ -134,7 +134,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J14_DeleteSelectedKeyFramesStopsAtCancel()
+		public void DeleteSelectedKeyFramesStopsAtCancel()
 		{
 			var reporter = new Reporter();
 			using (var shell = Harness.Open(false, null, reporter))
@@ -156,7 +156,7 @@ namespace MamClient2.Tests
 		}
 
 		[Fact]
-		public void J15_SelectKeyFrameMovesThePlayer()
+		public void SelectKeyFrameMovesThePlayer()
 		{
 			using (var shell = Harness.Open(false))
 			{
