@@ -184,10 +184,10 @@ namespace MamClient2.CatalogueAuditPart
         }
         private void CaptureClipAt(double posi)
         {
-            System.Drawing.Bitmap map = Jillzhang.VideoCapture.FrameGrabber.GetFrameFromVideo(this.Url, posi);
+            System.Drawing.Bitmap bitmap = Jillzhang.VideoCapture.FrameGrabber.GetFrameFromVideo(this.Url, posi);
 
             // The new keyframe is given an empty name; the user can rename it afterwards.
-            MamKeyFrame frame = this._cataStateSvc.AddKeyFrame(this._cataNode.CataNode.MatId, this._cataNode.Id, posi, "", map);
+            MamKeyFrame frame = this._cataStateSvc.AddKeyFrame(this._cataNode.CataNode.MatId, this._cataNode.Id, posi, "", bitmap);
             View.Add(new KeyFrameBindCard(frame));
         }
         /// <summary>

@@ -121,10 +121,10 @@ namespace MamClient2.CatalogueAuditPart
             IBatchCatalogImportFileService fsvc = WorkItem.Services.Get<IBatchCatalogImportFileService>();
             IBatchCatalogImportFile file = fsvc.Open(dlg.FileName);
 
-            IBatchCatalogService bcp = WorkItem.Services.Get<IBatchCatalogService>();
+            IBatchCatalogService batchSvc = WorkItem.Services.Get<IBatchCatalogService>();
             // Row 0 of the file is the column header, so the data rows start at 1 and the progress
             // total is RowCount - 1. For example, a file with 11 rows gives 10 imports.
-            bcp.SetColumnNames(file.GetRow(0));
+            batchSvc.SetColumnNames(file.GetRow(0));
 
             //导入过程
             Cursor.Current = Cursors.WaitCursor;
@@ -141,12 +141,12 @@ namespace MamClient2.CatalogueAuditPart
                     if (rpt.IsPendingCancel)
                         break;
                     List<string> nodeItemDatas = file.GetRow(i);
-                    int errorCode = 0;
+                    int matId = 0;
                     string errorMsg = string.Empty;
-                    bool isSucceeded = bcp.Import(nodeItemDatas, out errorCode, out errorMsg);
+                    bool isSucceeded = batchSvc.Import(nodeItemDatas, out matId, out errorMsg);
                     // Row numbers are recorded as file rows, so failures can be found in the
                     // spreadsheet; one failed row does not stop the rest.
-                    resultRows.Add(new BatchCataResultRow(i, isSucceeded, errorCode, errorMsg));
+                    resultRows.Add(new BatchCataResultRow(i, isSucceeded, matId, errorMsg));
                 }
             }
             Cursor.Current = Cursors.Default;
